@@ -1,0 +1,33 @@
+using UnityEngine;
+
+/// <summary>
+/// Writes three level assets to fixed drive paths on Start. The paths only exist on a Windows
+/// editor machine.
+/// </summary>
+public class testxml : MonoBehaviour {
+
+	public TextAsset aaa1;
+	public int number1;
+	public TextAsset aaa2;
+	public int number2;
+	public TextAsset aaa3;
+	public int number3;
+	string path1 = @"D:/zLevel1.xml"; // файл в который записываем уровни
+	string path2 = @"D:/zLevel2.xml";
+	string path3 = @"D:/zLevel3.xml";
+	// Use this for initialization
+	void Start () {
+		rewritelevel (path1,aaa1,number1);
+		rewritelevel (path2,aaa2,number2);
+		rewritelevel (path3,aaa3,number3);
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+
+	public void rewritelevel(string pp, TextAsset asd , int nn)
+	{
+	}
+}
