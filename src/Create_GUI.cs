@@ -432,7 +432,7 @@ public class Create_GUI : MonoBehaviour {
 
     //Clear level market
 	public void Clear(){
-		All.ForEach (sprite => {Destroy (sprite);});
+		All.ForEach (sprite => {Destroy (sprite.gameObject);});
 		All.Clear ();
 	}
 }

@@ -1117,6 +1117,41 @@ public class LevelDescriptionsXml
     }
 }
 
+[System.Xml.Serialization.XmlRootAttribute("Pack")]
+public class PackDescriptionXml
+{
+    [System.Xml.Serialization.XmlAttribute("id")]
+    public int Id;
+
+    [System.Xml.Serialization.XmlElement("Level")]
+    public List<LevelDescriptionXml> Levels = new List<LevelDescriptionXml>();
+
+    public LevelDescriptionXml GetLevel(int levelNumber)
+    {
+        return Levels.Find(xml => xml.Id == levelNumber);
+    }
+
+    public void RemoveLevel(int levelNumber)
+    {
+        Levels.RemoveAll(xml => xml.Id == levelNumber);
+    }
+
+    /// <summary>
+    /// Returns the existing level when there is one, as AddPack does for packs.
+    /// </summary>
+    public LevelDescriptionXml AddLevel(int levelNumber)
+    {
+        if (GetLevel(levelNumber) == null)
+        {
+            var xml = new LevelDescriptionXml();
+            xml.Id = levelNumber;
+            Levels.Add(xml);
+            return xml;
+        }
+        return GetLevel(levelNumber);
+    }
+}
+
 [System.Xml.Serialization.XmlRootAttribute("Level")]
 public class LevelDescriptionXml
 {

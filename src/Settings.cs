@@ -325,6 +325,7 @@ public class Settings : MonoBehaviour {
         // Ensures pack 1 level 1 is at least Open; this does nothing if it is already higher.
         SetStatusLevel(1, 1, StatusLevel.Open);
         NameScreen = "MainMenu";
+        DoOnlyOneTimeEver();
 
         DontDestroyOnLoad(gameObject);
 
@@ -355,12 +356,12 @@ public class Settings : MonoBehaviour {
     void RecalcMedals() {
         for (int pack = 1; pack < 5; pack++) {
             for (int i = 1; i < 21; i++) {
-                if (GetStatusLevel(pack, i) == StatusLevel.Pass && GetPlayerMinMoves(pack,i) < LevelDescriptions.GetMinMoveLevel(pack,i)) {
+                if (GetStatusLevel(i, pack) == StatusLevel.Pass && GetPlayerMinMoves(pack,i) < LevelDescriptions.GetMinMoveLevel(pack,i)) {
                     SetStatusLevel(pack, i, StatusLevel.Well);
                 }
             }
 
-            if (GetStatusLevel(pack, 1) == StatusLevel.Pass && GetOpenLevels(pack) < 2) {
+            if (GetStatusLevel(1, pack) == StatusLevel.Pass && GetOpenLevels(pack) < 2) {
                 int first = GetFirstLock(pack);
                 if (first > 0) {
                     SetStatusLevel(pack, first, StatusLevel.Open);

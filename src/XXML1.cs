@@ -148,12 +148,12 @@ public class XXML1 {
 
 	public static int LoadMinMovesAsset(TextAsset asset)
 	{
-		// In Xlevel mode this gives back the size, not movescomp.
-		if (Xlevel)
-			return LoadLevel (path);
 		XmlDocument doc = new XmlDocument();
 		doc.XmlResolver = null;
-		doc.Load(new StringReader (asset.text));
+		if (Xlevel)
+			doc.Load(path);
+		else
+			doc.Load(new StringReader (asset.text));
 		return Convert.ToInt32(doc.DocumentElement.FirstChild.Attributes.GetNamedItem("movescomp").Value);
 	}
 

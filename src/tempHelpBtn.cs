@@ -49,8 +49,8 @@ public class tempHelpBtn : MonoBehaviour {
             LevelDescriptionXml level = LevelDescriptions.Read.AddPack(Settings.CurrentLevelPack).AddLevel(Settings.CurrentLevel);
             level.Objects.Clear();
 			foreach (var cube in levelCreate4.Cubes) {
-				// Cubes on the second grid are projected onto that grid's own plane. Their x is
-				// shifted by SizeArea so both grids share one index space.
+				// Cubes on the second grid are projected onto that grid's own plane. Their axes are
+				// swapped and SizeArea is added, so both grids share one index space.
 				if(cube.GetComponent<CubePos>().GridN == 1) {
 					// The cube is projected along the camera ray onto the grid plane, so a cube
 					// drawn off the plane still maps to the cell it appears over.
@@ -69,7 +69,7 @@ public class tempHelpBtn : MonoBehaviour {
 					Vector3 pp = ray.GetPoint (dist);
 					Vector3 p1;
 					p1 = LevelGui4.Grid2.WorldToGrid(pp);
-					level.AddObject(new ObjectDescriptionXml(number,Mathf.Round(p1.x - 0.5f) + levelCreate4.SizeArea,Mathf.Round(p1.y - 0.5f),"help","help"));
+					level.AddObject(new ObjectDescriptionXml(number,Mathf.Round(p1.y - 0.5f) + levelCreate4.SizeArea,Mathf.Round(p1.x - 0.5f),"help","help"));
 				}
 				number++;
 			}

@@ -1,3 +1,5 @@
+using System;
+using System.Xml;
 using UnityEngine;
 
 /// <summary>
@@ -27,7 +29,23 @@ public class testxml : MonoBehaviour {
 	
 	}
 
+	/// <summary>
+	/// Writes the asset's level to the file pp as level nn: its size and pack, then its objects in
+	/// order until there are no more.
+	/// </summary>
 	public void rewritelevel(string pp, TextAsset asd , int nn)
 	{
+		XmlDocument doc = new XmlDocument();
+		doc.XmlResolver = null;
+		doc.LoadXml(asd.text);
+		int pack = Convert.ToInt32(doc.DocumentElement.FirstChild.Attributes.GetNamedItem("pack").Value);
+		XXML1.CreateXml(pp);
+		XXML1.WriteLevel(pp, XXML1.LoadLevelAsset(asd), nn, pack);
+		int i = 0;
+		PlayObject play;
+		while ((play = XXML1.LoadPlayObjectAsset(asd, i)) != null) {
+			XXML1.WritePlayobject(pp, play, i);
+			i++;
+		}
 	}
 }
