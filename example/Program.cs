@@ -151,6 +151,12 @@ public static class Host {
         Line(view, "buttons", buttons);
         Line(view, "sprites", sprites);
         Line(view, "gui", GUI.Captions);
+        List<string> audio = new List<string>();
+        foreach (AudioSource source in Object.FindObjectsOfType(typeof(AudioSource))) {
+            audio.Add(string.Format(CultureInfo.InvariantCulture, "{0} {1} at {2:F1}s{3}", source.name,
+                source.isPlaying ? "playing" : "paused", source.time, source.mute ? " (muted)" : string.Empty));
+        }
+        Line(view, "audio", audio);
         Boards(view);
         return view.ToString();
     }
@@ -197,7 +203,7 @@ public static class Host {
             if (sprite.CompareTag("cube")) creatures[x, y] = mark;
             else if (tiles[x, y] == '\0' || tiles[x, y] == '.') tiles[x, y] = mark;
         }
-        view.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0}: {1}x{1}, cell (0, 0) at {2}, cells {3} apart",
+        view.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0}: {1}x{1}, cell (0, 0) at {2}, cells {3:0.#} apart",
             title, size, grid.GridToWorld(new Vector3(0.5f, 0.5f, 0)), grid.spacing.x));
         for (int y = size - 1; y >= 0; y--) {
             StringBuilder row = new StringBuilder("  ");

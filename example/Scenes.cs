@@ -30,7 +30,8 @@ public static class Scenes {
         rate.GetComponent<ShowRate>().rate.enabled = false;
         Button("Rate", rate.transform, rate, "Rate");
         Make("TestSize").AddComponent<TestSize>();
-        Make("HUDFPS").AddComponent<HUDFPS>().l_fps = Label("FPS", null, string.Empty);
+        UILabel fps = Label("FPS", null, string.Empty);
+        fps.gameObject.AddComponent<HUDFPS>().l_fps = fps;
     }
 
     static void ChooseScene() {
@@ -150,48 +151,31 @@ public static class Scenes {
             .OnComplete(level, "MelodyDown", null, SendMessageOptions.RequireReceiver)).Pause();
         HOTween.To(music, 1f, new TweenParms().Prop("volume", 1f).Id("melody_up").AutoKill(false)).Pause();
 
+        dynamic create = pack4 ? (Component)level.AddComponent<Level_CreatePack4>() : level.AddComponent<Level_Create>();
+        create.Grid = floor;
+        create.ParentCubes = cubes;
+        create.ParentSlibes = slibes;
+        dynamic gui = pack4 ? (Component)level.AddComponent<Level_GUIPack4>() : level.AddComponent<Level_GUI>();
+        gui.Grid = floor;
+        gui.WinPanel = win;
+        gui.DefPanel = defeat;
+        gui.WinMedal = medal;
+        gui.RatePanel = ratePanel;
+        gui.prefabStars = stars;
+        gui.CheckboxPause = pause;
+        gui.LMoves = moves;
+        gui.LLevel = number;
+        gui.LMinMoves = minMoves;
+        gui.LMyMinMoves = myMinMoves;
+        gui.LWay = way;
         if (pack4) {
-            Level_CreatePack4 create = level.AddComponent<Level_CreatePack4>();
-            create.Grid = floor;
             create.Grid2 = wall;
-            create.ParentCubes = cubes;
-            create.ParentSlibes = slibes;
-            Level_GUIPack4 gui = level.AddComponent<Level_GUIPack4>();
-            gui.Grid = floor;
             gui.Grid2 = wall;
             gui.GameCamera = camera;
-            gui.LShortestWay = Label("ShortestWay", hud.transform, string.Empty);
-            gui.LShortestWay.gameObject.SetActive(false);
+            UILabel shortest = Label("ShortestWay", hud.transform, string.Empty);
+            shortest.gameObject.SetActive(false);
+            gui.LShortestWay = shortest;
             gui.ShortestWayButton = Button("ShowShortWay", hud.transform, level, "OnShowShortWay");
-            gui.WinPanel = win;
-            gui.DefPanel = defeat;
-            gui.WinMedal = medal;
-            gui.RatePanel = ratePanel;
-            gui.prefabStars = stars;
-            gui.CheckboxPause = pause;
-            gui.LMoves = moves;
-            gui.LLevel = number;
-            gui.LMinMoves = minMoves;
-            gui.LMyMinMoves = myMinMoves;
-            gui.LWay = way;
-        } else {
-            Level_Create create = level.AddComponent<Level_Create>();
-            create.Grid = floor;
-            create.ParentCubes = cubes;
-            create.ParentSlibes = slibes;
-            Level_GUI gui = level.AddComponent<Level_GUI>();
-            gui.Grid = floor;
-            gui.WinPanel = win;
-            gui.DefPanel = defeat;
-            gui.WinMedal = medal;
-            gui.RatePanel = ratePanel;
-            gui.prefabStars = stars;
-            gui.CheckboxPause = pause;
-            gui.LMoves = moves;
-            gui.LLevel = number;
-            gui.LMinMoves = minMoves;
-            gui.LMyMinMoves = myMinMoves;
-            gui.LWay = way;
         }
     }
 

@@ -1,5 +1,5 @@
-// Plain stand-in for the billing plug-in, the app store's in-app purchases. It always answers
-// unpaid and not bought; only a test's own call sets AnswersPaid, and a host Reset clears it.
+// Plain stand-in for the billing plug-in, the app store's in-app purchases. It answers unpaid and
+// not bought, unless a test's own call sets AnswersPaid.
 using System;
 using UnityEngine;
 
@@ -7,8 +7,6 @@ namespace Billing {
 
     public static class Store {
         public static bool AnswersPaid;
-
-        static Store() { EngineHost.Resetting += () => AnswersPaid = false; }
 
         public static void Connect() { Debug.Log("Billing: connected"); }
 

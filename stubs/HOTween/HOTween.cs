@@ -55,7 +55,6 @@ namespace Holoville.HOTween {
 
         public TweenParms Ease(EaseType easeType) { ease = easeType; return this; }
         public TweenParms Delay(float seconds) { delay = seconds; return this; }
-        public TweenParms Loops(int count) { loops = count; return this; }
         public TweenParms Loops(int count, LoopType type) { loops = count; loopType = type; return this; }
         public TweenParms AutoKill(bool active) { autoKill = active; return this; }
         public TweenParms IntId(int value) { intId = value; return this; }

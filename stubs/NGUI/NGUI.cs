@@ -20,7 +20,7 @@ public static class NGUIMath {
     public static Bounds CalculateRelativeWidgetBounds(Transform root, Transform child) {
         bool found = false;
         Bounds bounds = new Bounds(Vector3.zero, Vector3.zero);
-        foreach (UIWidget widget in Widgets(child, new List<UIWidget>())) {
+        foreach (UIWidget widget in Under<UIWidget>(child, new List<UIWidget>())) {
             Bounds b = new Bounds(widget.transform.position - root.position, widget.transform.localScale);
             if (found) bounds.Encapsulate(b);
             else bounds = b;
@@ -29,10 +29,11 @@ public static class NGUIMath {
         return bounds;
     }
 
-    static List<UIWidget> Widgets(Transform t, List<UIWidget> found) {
-        UIWidget widget = t.GetComponent<UIWidget>();
-        if (widget != null) found.Add(widget);
-        foreach (Transform child in t) Widgets(child, found);
+    /// <summary>The components of that type on t and everything under it.</summary>
+    internal static List<T> Under<T>(Transform t, List<T> found) where T : Component {
+        T component = t.GetComponent<T>();
+        if (component != null) found.Add(component);
+        foreach (Transform child in t) Under(child, found);
         return found;
     }
 }
@@ -71,7 +72,7 @@ public class UICheckbox : MonoBehaviour {
         set {
             if (value == _checked) return;
             if (value && radioButtonRoot != null) {
-                foreach (UICheckbox other in Boxes(radioButtonRoot, new List<UICheckbox>())) {
+                foreach (UICheckbox other in NGUIMath.Under<UICheckbox>(radioButtonRoot, new List<UICheckbox>())) {
                     if (other != this && other._checked) other.Change(false);
                 }
             }
@@ -89,13 +90,6 @@ public class UICheckbox : MonoBehaviour {
         if (eventReceiver != null && !string.IsNullOrEmpty(functionName)) {
             eventReceiver.SendMessage(functionName, state, SendMessageOptions.DontRequireReceiver);
         }
-    }
-
-    static List<UICheckbox> Boxes(Transform t, List<UICheckbox> found) {
-        UICheckbox box = t.GetComponent<UICheckbox>();
-        if (box != null) found.Add(box);
-        foreach (Transform child in t) Boxes(child, found);
-        return found;
     }
 }
 

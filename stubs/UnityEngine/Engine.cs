@@ -57,7 +57,6 @@ namespace UnityEngine {
         /// <summary>One frame: Start, FixedUpdate, Update, invokes, coroutines, OnGUI, destroys, loads.</summary>
         public static void Step() {
             Time.time += FixedStep;
-            Time.frameCount++;
             _justLoaded = false;
             RunStarts();
             Broadcast("FixedUpdate");
@@ -111,7 +110,6 @@ namespace UnityEngine {
             Log.Clear();
             Random.Reset();
             Time.time = 0;
-            Time.frameCount = 0;
             Application.lastOpenedURL = null;
             if (Resetting != null) Resetting();
         }
@@ -306,9 +304,7 @@ namespace UnityEngine {
 
     public static class Time {
         public static float time { get; internal set; }
-        public static int frameCount { get; internal set; }
         public static float deltaTime { get { return EngineHost.FixedStep; } }
-        public static float fixedDeltaTime { get { return EngineHost.FixedStep; } }
         public static float timeScale = 1f;
         public static float realtimeSinceStartup { get { return time; } }
     }
@@ -318,7 +314,7 @@ namespace UnityEngine {
         public static int height { get { return 1280; } }
     }
 
-    public enum KeyCode { None, Space, Escape, UpArrow, DownArrow, LeftArrow, RightArrow }
+    public enum KeyCode { Space, Escape, UpArrow, DownArrow, LeftArrow, RightArrow }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
@@ -351,11 +347,8 @@ namespace UnityEngine {
     public enum SystemLanguage { English, French, German, Russian, Spanish, Unknown }
 
     public static class Application {
-        /// <summary>The last address OpenURL was given, for the host's view.</summary>
+        /// <summary>The last address OpenURL was given, for the host.</summary>
         public static string lastOpenedURL;
-
-        public static int loadedLevel { get { return EngineHost.SceneIndex; } }
-        public static string loadedLevelName { get { return EngineHost.SceneName; } }
 
         /// <summary>Loads at the end of the frame.</summary>
         public static void LoadLevel(string name) { EngineHost.RequestLoad(name); }
@@ -399,7 +392,6 @@ namespace UnityEngine {
 
     public static class Debug {
         public static void Log(object message) { Write(Convert.ToString(message)); }
-        public static void LogWarning(object message) { Write("Warning: " + message); }
         public static void LogError(object message) { Write("Error: " + message); }
         public static void LogException(Exception exception) { Write(exception.GetType().Name + ": " + exception.Message); }
 

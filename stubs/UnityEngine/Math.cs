@@ -10,7 +10,6 @@ namespace UnityEngine {
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public static Vector2 zero { get { return new Vector2(0, 0); } }
-        public static Vector2 one { get { return new Vector2(1, 1); } }
         public static Vector2 up { get { return new Vector2(0, 1); } }
         public static Vector2 right { get { return new Vector2(1, 0); } }
 
@@ -173,11 +172,9 @@ namespace UnityEngine {
 
     public static class Mathf {
         public static float Abs(float f) { return Math.Abs(f); }
-        public static int Abs(int i) { return Math.Abs(i); }
         public static float Min(float a, float b) { return Math.Min(a, b); }
         public static float Max(float a, float b) { return Math.Max(a, b); }
         public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
-        public static int RoundToInt(float f) { return (int)Round(f); }
         public static float Clamp(float value, float min, float max) { return Math.Max(min, Math.Min(max, value)); }
         public static int Clamp(int value, int min, int max) { return Math.Max(min, Math.Min(max, value)); }
     }
@@ -189,7 +186,5 @@ namespace UnityEngine {
         internal static void Reset() { _random = new System.Random(0); }
 
         public static float Range(float min, float max) { return min + (float)_random.NextDouble() * (max - min); }
-        public static int Range(int min, int max) { return min >= max ? min : _random.Next(min, max); }
-        public static float value { get { return (float)_random.NextDouble(); } }
     }
 }

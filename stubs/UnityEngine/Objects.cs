@@ -17,8 +17,6 @@ namespace UnityEngine {
 
         public virtual string name { get { return _name; } set { _name = value; } }
 
-        public int GetInstanceID() { return _id; }
-
         /// <summary>A destroyed object compares equal to null, as in Unity.</summary>
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
@@ -41,7 +39,6 @@ namespace UnityEngine {
         }
 
         public static void Destroy(Object obj) { EngineHost.Destroy(obj, false); }
-        public static void Destroy(Object obj, float t) { EngineHost.Destroy(obj, false); }
         public static void DestroyImmediate(Object obj) { EngineHost.Destroy(obj, true); }
 
         public static void DontDestroyOnLoad(Object target) {
@@ -284,8 +281,6 @@ namespace UnityEngine {
         }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Coroutine {
@@ -339,7 +334,6 @@ namespace UnityEngine {
 
         public void Play() { isPlaying = true; }
         public void Pause() { isPlaying = false; }
-        public void Stop() { isPlaying = false; time = 0; }
 
         void Update() {
             if (isPlaying) time += Time.deltaTime;
