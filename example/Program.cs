@@ -94,10 +94,8 @@ public static class Host {
         OTObject sprite = go.GetComponent<OTObject>();
         if (sprite != null) {
             if (!OT.Click(sprite)) return name + " takes no input";
-        } else if (go.GetComponent<Collider>() == null || !go.GetComponent<Collider>().enabled) {
+        } else if (!EngineHost.Click(go)) {
             return name + " can't be clicked";
-        } else {
-            go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
         }
         EngineHost.Settle();
         return null;

@@ -92,6 +92,14 @@ namespace UnityEngine {
 
         public static void ReleaseMouse(int button) { Input.mouseUp.Add(button); }
 
+        /// <summary>A click on an object with an enabled collider sends it OnClick; false when it has none.</summary>
+        public static bool Click(GameObject go) {
+            Collider collider = go.GetComponent<Collider>();
+            if (collider == null || !collider.enabled) return false;
+            go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+            return true;
+        }
+
         /// <summary>Sends OnApplicationQuit to every behaviour, as Unity does when the program ends.</summary>
         public static void Quit() {
             foreach (GameObject go in Objects) go.SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
