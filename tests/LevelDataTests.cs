@@ -17,8 +17,12 @@ public class LevelDataTests : Play {
                 Do("click Hint");
                 if (Text("MinMoves") != way.Length.ToString("000")) faults.Add(pack + "/" + level + " movescomp is not the way's length");
                 foreach (char move in way) Do(Keys.Of(move));
-                if (Settings.GetStatusLevel(level, pack) != Settings.StatusLevel.Well) faults.Add(pack + "/" + level + " not won with the medal by " + way);
-                else if (EngineHost.SceneName != "Titles" && Boards(pack) != spots) faults.Add(pack + "/" + level + " hints differ from the end");
+                bool titles = EngineHost.SceneName == "Titles";
+                if (Settings.GetStatusLevel(level, pack) != Settings.StatusLevel.Well || !titles && !(Shown("WinPanel") && Shown("Medal"))) {
+                    faults.Add(pack + "/" + level + " not won with the medal by " + way);
+                } else if (!titles && Boards(pack) != spots) {
+                    faults.Add(pack + "/" + level + " hints differ from the end");
+                }
             }
         }
         Assert.Empty(faults);
