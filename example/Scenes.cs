@@ -109,7 +109,8 @@ public static class Scenes {
         GameObject cubes = Make("ParentCubes");
         GameObject slibes = Make("ParentSlibes");
         GameObject level = Make("Level");
-        GameObject stars = Prototypes(level);
+        GameObject stars;
+        Prototypes(level, out stars);
         Make("Loading").AddComponent<loading>();
 
         GameObject hud = Make("HUD");
@@ -182,12 +183,12 @@ public static class Scenes {
     /// <summary>The editor: Grid above y 0, Grid2 between 0 and -300, the palette below.</summary>
     static void CreateLevel() {
         GameObject editor = Make("Editor");
-        Prototypes(null);
         Create_GUI gui = editor.AddComponent<Create_GUI>();
         gui.Grid = Board("Grid", new Vector3(-150, 10, 0), false);
         gui.Grid2 = Board("Grid2", new Vector3(-150, -300, 0), false);
         gui.Grid.size = gui.Grid2.size = new Vector3(150, 150, 1);
-        gui.ParentPrototypes = Find("Prototypes").transform;
+        GameObject stars;
+        gui.ParentPrototypes = Prototypes(null, out stars);
         gui.ParentCubes = Make("ParentCubes");
         foreach (string function in new[] { "Increase", "Decrease", "Save", "ReSave", "Clear", "ReCreate" }) {
             Button(function, null, editor, function);
@@ -195,14 +196,14 @@ public static class Scenes {
     }
 
     /// <summary>
-    /// The sprites that OT.CreateSprite copies, under the inactive "Prototypes", and the stars and
-    /// explosion that the level scripts copy. Returns the stars.
+    /// The sprites that OT.CreateSprite copies, under the inactive "Prototypes", which it returns,
+    /// and the stars and explosion that the level scripts copy.
     /// </summary>
-    static GameObject Prototypes(GameObject level) {
+    static Transform Prototypes(GameObject level, out GameObject stars) {
         Transform root = Make("Prototypes", null, false).transform;
         Transform prefabs = Make("Prefabs", null, false).transform;
         GameObject explosion = Make("Explosion", prefabs);
-        GameObject stars = Make("Stars", prefabs);
+        stars = Make("Stars", prefabs);
         stars.AddComponent<NcAttachSound>();
         foreach (string name in new[] { "cube", "cube inverse", "cube connected" }) {
             OTAnimatingSprite cube = OTSprite<OTAnimatingSprite>(name, root, "cube", true);
@@ -219,7 +220,7 @@ public static class Scenes {
         OTSprite<OTSprite>("right-0", OTSprite<OTSprite>("force", root, "force", false).transform, "Untagged", false);
         OTSprite<OTSprite>("slibe 1", root, "slibe", false);
         OTSprite<OTSprite>("slibe 2", root, "slibe", false);
-        return stars;
+        return root;
     }
 
     static T OTSprite<T>(string name, Transform parent, string tag, bool collidable) where T : OTSprite {
@@ -237,11 +238,6 @@ public static class Scenes {
         GFRectGrid grid = go.AddComponent<GFRectGrid>();
         if (fitScreen) go.AddComponent<GridPos>();
         return grid;
-    }
-
-    static GameObject Find(string name) {
-        foreach (GameObject go in EngineHost.Objects) if (go.name == name) return go;
-        return null;
     }
 
     static GameObject Make(string name, Transform parent = null, bool active = true) {

@@ -124,7 +124,7 @@ public class EditorTests : Play {
 
     void SavedSpotsMatch(int pack, int level) {
         Open(pack, level);
-        foreach (char move in LevelDescriptions.GetShortWay(pack, level)) Do(Keys.Of(move));
+        Solve(pack, level);
         Do("click Way");
         LevelDescriptions.open();
         var saved = LevelDescriptions.Read.GetPack(pack).GetLevel(level).Objects;

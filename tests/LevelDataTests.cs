@@ -16,7 +16,7 @@ public class LevelDataTests : Play {
                 string spots = Boards(pack);
                 Do("click Hint");
                 if (Text("MinMoves") != way.Length.ToString("000")) faults.Add(pack + "/" + level + " movescomp is not the way's length");
-                foreach (char move in way) Do(Keys.Of(move));
+                Solve(pack, level);
                 bool titles = EngineHost.SceneName == "Titles";
                 if (Settings.GetStatusLevel(level, pack) != Settings.StatusLevel.Well || !titles && !(Shown("WinPanel") && Shown("Medal"))) {
                     faults.Add(pack + "/" + level + " not won with the medal by " + way);

@@ -5,7 +5,7 @@ public class Pack4Tests : Play {
     [Fact]
     public void LevelIsWonAcrossBothBoardsAndShowsTheShortestWayOnceOpened() {
         Open(4, 1);
-        foreach (char move in LevelDescriptions.GetShortWay(4, 1)) Do(Keys.Of(move));
+        Solve(4, 1);
         Assert.True(Shown("WinPanel"));
         Do("click ShowShortWay");
         Assert.False(Shown("ShortestWay"));

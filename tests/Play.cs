@@ -40,6 +40,13 @@ public abstract class Play {
         foreach (string command in commands) Assert.Null(Host.Execute(command));
     }
 
+    /// <summary>Types the level's shortWay.</summary>
+    protected static void Solve(int pack, int level) {
+        foreach (char move in LevelDescriptions.GetShortWay(pack, level)) {
+            Do(move == 'U' ? "up" : move == 'D' ? "down" : move == 'L' ? "left" : "right");
+        }
+    }
+
     protected static string Text(string label) { return Host.Find(label).GetComponent<UILabel>().text; }
 
     protected static bool Shown(string name) { return Host.Find(name) != null; }
@@ -99,17 +106,5 @@ public abstract class Play {
             } else if (inside) break;
         }
         return string.Join("/", rows);
-    }
-}
-
-public static class Keys {
-    /// <summary>The command for a letter of a level's shortWay.</summary>
-    public static string Of(char move) {
-        switch (move) {
-            case 'U': return "up";
-            case 'D': return "down";
-            case 'L': return "left";
-        }
-        return "right";
     }
 }

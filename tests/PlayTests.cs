@@ -84,10 +84,6 @@ public class PlayTests : Play {
         Assert.Equal(". . ./. . ./. .C E", Board("Grid"));
     }
 
-    static void Solve(int pack, int level) {
-        foreach (char move in LevelDescriptions.GetShortWay(pack, level)) Do(Keys.Of(move));
-    }
-
     [Fact]
     public void LevelIsPlayedToTheWinAndTheNextLevelOpened() {
         Do("load ChooseScene", "click 01", "click SkipStory", "click SkipTutorial1");
