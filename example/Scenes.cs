@@ -35,11 +35,11 @@ public static class Scenes {
     }
 
     static void ChooseScene() {
-        GameObject tabs = Make("ParentCheckbox");
         GameObject levels = Make("Levels");
         UIGrid grid = levels.AddComponent<UIGrid>();
         grid.maxPerLine = 5;
         levels.AddComponent<StretchGrid>();
+        GameObject tabs = Make("ParentCheckbox");
         ParentCheckbox parent = tabs.AddComponent<ParentCheckbox>();
         parent.Root = levels;
         for (int pack = 1; pack <= 4; pack++) {
@@ -190,7 +190,7 @@ public static class Scenes {
         GameObject stars;
         gui.ParentPrototypes = Prototypes(null, out stars);
         gui.ParentCubes = Make("ParentCubes");
-        foreach (string function in new[] { "Increase", "Decrease", "Save", "ReSave", "Clear", "ReCreate" }) {
+        foreach (string function in new[] { "Increase", "Decrease", "Save", "ReSave", "ChangeNum", "Clear", "ReCreate" }) {
             Button(function, null, editor, function);
         }
     }

@@ -430,6 +430,11 @@ public class Create_GUI : MonoBehaviour {
 		LevelDescriptions.Resave ();
 	}
 
+    //Renumber pack 4 and save it
+	public void ChangeNum(){
+		LevelDescriptions.ChangeNum ();
+	}
+
     //Clear level market
 	public void Clear(){
 		All.ForEach (sprite => {Destroy (sprite.gameObject);});

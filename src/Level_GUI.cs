@@ -600,6 +600,6 @@ public class Level_GUI : MonoBehaviour {
 	public void OnRate(){
 		NGUITools.SetActive (RatePanel, false);
 		Settings.isPushRate = true;
-		Application.OpenURL ("market://details?id=com.pritedex.sugartrip");
+		Application.OpenURL ("market://details?id=com.example.cubepuzzle");
 	}
 }

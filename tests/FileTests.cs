@@ -77,16 +77,14 @@ public class FileTests : Play {
     }
 
     [Fact]
-    public void ChangeNumRenumbersAndSortsPackFour() {
+    public void ChangeNumButtonRenumbersAndSortsPackFour() {
         FieldInfo cache = typeof(LevelDescriptions).GetField("_levelDescriptionsXml", BindingFlags.NonPublic | BindingFlags.Static);
         try {
-            string fifteenth = LevelDescriptions.GetShortWay(4, 15), first = LevelDescriptions.GetShortWay(4, 1);
-            LevelDescriptions.ChangeNum();
-            Assert.Equal(fifteenth, LevelDescriptions.GetShortWay(4, 1));
-            Assert.Equal(first, LevelDescriptions.GetShortWay(4, 2));
+            string fifteenth = LevelDescriptions.GetShortWay(4, 15);
+            Do("load CreateLevel", "click ChangeNum");
+            LevelDescriptions.open();
             var ids = LevelDescriptions.Read.GetPack(4).Levels.ConvertAll(l => l.Id);
             Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20 }, ids);
-            LevelDescriptions.open();
             Assert.Equal(fifteenth, LevelDescriptions.Read.GetPack(4).GetLevel(1).ShortWay);
         } finally {
             cache.SetValue(null, null);

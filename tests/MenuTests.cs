@@ -81,6 +81,9 @@ public class MenuTests : Play {
         Do("load ChooseScene");
         UIGrid grid = Host.Find("Levels").GetComponent<UIGrid>();
         Assert.Equal(140, grid.cellWidth);
+        float first = Host.Find("01").transform.localPosition.x;
+        Assert.Equal(first + 140, Host.Find("02").transform.localPosition.x);
+        Assert.Equal(first + 4 * 140, Host.Find("05").transform.localPosition.x);
         Assert.Equal(135f / 68, Host.Find("01").transform.localScale.x, 3);
         BoxCollider box = Host.Find("EditorLevel").GetComponent<BoxCollider>();
         Assert.True(box.isTrigger);

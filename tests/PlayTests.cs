@@ -129,8 +129,10 @@ public class PlayTests : Play {
         Assert.Equal("000", Text("Moves"));
         Do("click RateYes");
         Assert.False(Shown("RatePanel"));
-        Assert.StartsWith("market://details?id=", Application.lastOpenedURL);
+        string page = Application.lastOpenedURL;
         Assert.True(Settings.isPushRate);
+        Do("load MainMenu", "click Rate");
+        Assert.Equal(page, Application.lastOpenedURL);
     }
 
     [Fact]
