@@ -492,7 +492,7 @@ public class Level_GUI : MonoBehaviour {
 		Moves = 0;
 		Way = "_";
 		_levelCreate.LoadCubes();
-		if(Settings.ActiveAnalytics)
+		if(Settings.ActiveAnalytics && GoogleAnalytics.instance != null)
 			GoogleAnalytics.instance.LogEvent("Refresh","LevelPack_" + Settings.CurrentLevelPack + "_Level_" + Settings.CurrentLevel, "refresh", Settings.NameScreen);
 	}
 

@@ -106,8 +106,8 @@ public class Settings : MonoBehaviour {
     }
 
     /// <summary>
-    /// Saving, the NGUI volume and the analytics event all follow the new value, and then every
-    /// AudioSource present is muted or unmuted to match.
+    /// Saving, the NGUI volume and, when analytics is on and present, its event all follow the new
+    /// value, and then every AudioSource present is muted or unmuted to match.
     /// </summary>
     public static bool Mute {
         get { return _mute; }
@@ -117,10 +117,14 @@ public class Settings : MonoBehaviour {
             PlayerPrefs.Flush();
             if (_mute) {
                 NGUITools.soundVolume = 0;
-                GoogleAnalytics.instance.LogEvent("Sounds", "Sound", "off", NameScreen);
+                if (ActiveAnalytics && GoogleAnalytics.instance != null) {
+                    GoogleAnalytics.instance.LogEvent("Sounds", "Sound", "off", NameScreen);
+                }
             } else {
                 NGUITools.soundVolume = 1;
-                GoogleAnalytics.instance.LogEvent("Sounds", "Sound", "on", NameScreen);
+                if (ActiveAnalytics && GoogleAnalytics.instance != null) {
+                    GoogleAnalytics.instance.LogEvent("Sounds", "Sound", "on", NameScreen);
+                }
             }
             CheckVolumeSound();
         }
@@ -329,8 +333,8 @@ public class Settings : MonoBehaviour {
 
         DontDestroyOnLoad(gameObject);
 
-        // On first run, the setter stores false, sets the volume and logs an event; afterwards
-        // only the field is loaded.
+        // On first run, the setter stores false, sets the volume and logs an event if analytics is
+        // on; afterwards only the field is loaded.
         if (!PlayerPrefs.HasKey("Mute")) {
             Mute = false;
         } else {
@@ -361,7 +365,7 @@ public class Settings : MonoBehaviour {
                 }
             }
 
-            if (GetStatusLevel(1, pack) == StatusLevel.Pass && GetOpenLevels(pack) < 2) {
+            if (GetStatusLevel(1, pack) >= StatusLevel.Pass && GetOpenLevels(pack) < 2) {
                 int first = GetFirstLock(pack);
                 if (first > 0) {
                     SetStatusLevel(pack, first, StatusLevel.Open);

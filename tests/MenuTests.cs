@@ -31,6 +31,9 @@ public class MenuTests : Play {
         Do("load MainMenu", "click Sound");
         Assert.False(Settings.Mute);
         Assert.False(Host.Find("MuteMelody").GetComponent<AudioSource>().mute);
+        GoogleAnalytics.instance = null;
+        Do("click Sound");
+        Assert.True(Host.Find("MuteMelody").GetComponent<AudioSource>().mute);
     }
 
     [Fact]

@@ -14,7 +14,9 @@ public class PlayTests : Play {
         Do("right", "swipe right");
         Assert.True(Shown("WinPanel") && Shown("Medal"));
         Assert.Equal(Settings.StatusLevel.Well, Settings.GetStatusLevel(100, 1));
+        GoogleAnalytics.instance = null;
         Do("click Refresh", "up", "right", "right", "down");
+        Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("NullReferenceException"));
         Assert.True(Shown("WinPanel"));
         Assert.False(Shown("Medal"));
     }

@@ -66,12 +66,16 @@ public class SettingsTests : Play {
             Settings.SetPlayerMinMoves(pack, 1, 100);
             Settings.SetPlayerMinMoves(pack, 2, 1);
         }
+        Settings.SetStatusLevel(3, 1, Status.Pass);
+        Settings.SetPlayerMinMoves(3, 1, 1);
         Restart();
         foreach (int pack in new[] { 1, 2 }) {
             Assert.Equal(Status.Well, Settings.GetStatusLevel(2, pack));
             Assert.Equal(Status.Pass, Settings.GetStatusLevel(1, pack));
             Assert.Equal(Status.Open, Settings.GetStatusLevel(3, pack));
         }
+        Assert.Equal(Status.Well, Settings.GetStatusLevel(1, 3));
+        Assert.Equal(Status.Open, Settings.GetStatusLevel(2, 3));
     }
 
     [Fact]
