@@ -13,7 +13,6 @@ public class Create_GUI : MonoBehaviour {
 	int BackSizeArea=4;
 	Vector3 StartPosDrag;
 	string Prototype;
-	string sss;
 
 	bool isCreate;
 	public Transform ParentPrototypes;
@@ -33,7 +32,7 @@ public class Create_GUI : MonoBehaviour {
 	OTTween mytween;
 	public GameObject ParentCubes;
 	public GameObject PrefabEscape;
-	int cc=0;
+	int turnCount=0;
 
     void Start () {
         int count = 0;
@@ -132,17 +131,17 @@ public class Create_GUI : MonoBehaviour {
 		// it to the next direction. The counter keeps the names unique, and Save reads the
 		// direction back from the text before '-'.
 		if(Input.GetMouseButtonUp(0) && owner.tag=="force" && owner.otTransform .childCount>0){
-			cc++;
+			turnCount++;
 			OTObject child = owner.otTransform.GetChild(0).GetComponent<OTSprite>();
 			child.rotation -= 90;
 			if(child.name.StartsWith("up"))
-				child.name="right-"+cc;
+				child.name="right-"+turnCount;
 			else if(child.name.StartsWith("right"))
-				child.name="down-"+cc;
+				child.name="down-"+turnCount;
 			else if(child.name.StartsWith("down"))
-				child.name="left-"+cc;
+				child.name="left-"+turnCount;
 			else if(child.name.StartsWith("left"))
-				child.name="up-"+cc;
+				child.name="up-"+turnCount;
 		}
 	}
 
@@ -271,16 +270,16 @@ public class Create_GUI : MonoBehaviour {
 					// A force prototype is stored as "<prototype>_<direction>". The part before
 					// the last '_' is the sprite to create and the part after it sets the arrow's
 					// name and rotation.
-					string ptr = objectLevel.Prototype.Remove (objectLevel.Prototype.LastIndexOf ('_'));
-					string p=objectLevel.Prototype.Substring(objectLevel.Prototype.LastIndexOf ('_') + 1);
-					newTile2 = OT.CreateSprite (ptr);
-					Transform cube= newTile2.transform.GetChild (0);
-					cube.GetComponent<OTSprite>().name=p+"-"+i;
-					switch (p){
-						case "up":cube.GetComponent<OTObject>().rotation=90;break;
-						case "right":cube.GetComponent<OTObject>().rotation=0;break;
-						case "down":cube.GetComponent<OTObject>().rotation=-90;break;
-						case "left":cube.GetComponent<OTObject>().rotation=180;break;
+					string name = objectLevel.Prototype.Remove (objectLevel.Prototype.LastIndexOf ('_'));
+					string dir=objectLevel.Prototype.Substring(objectLevel.Prototype.LastIndexOf ('_') + 1);
+					newTile2 = OT.CreateSprite (name);
+					Transform arrow= newTile2.transform.GetChild (0);
+					arrow.GetComponent<OTSprite>().name=dir+"-"+i;
+					switch (dir){
+						case "up":arrow.GetComponent<OTObject>().rotation=90;break;
+						case "right":arrow.GetComponent<OTObject>().rotation=0;break;
+						case "down":arrow.GetComponent<OTObject>().rotation=-90;break;
+						case "left":arrow.GetComponent<OTObject>().rotation=180;break;
 					}
 					newTile2.worldPosition = gridToSpawn.GridToWorld(objectLevel.Pos);
 					float scale = gridToSpawn.spacing.x / Mathf.Min(newTile2.size.x,newTile2.size.y);

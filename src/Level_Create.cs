@@ -170,25 +170,25 @@ public class Level_Create : MonoBehaviour
 					string name = play.Prototype.Remove (play.Prototype.LastIndexOf ('_'));
 					string dir = play.Prototype.Substring (play.Prototype.LastIndexOf ('_') + 1);
 					newTile2 = OT.CreateSprite (name);
-					OTSprite odd = (newTile2.transform.GetChild (0)).GetComponent<OTSprite> ();
+					OTSprite arrow = (newTile2.transform.GetChild (0)).GetComponent<OTSprite> ();
 					// The child name starts with the direction and is made unique by the object
 					// index and level, because the gameplay reads the direction back from this
 					// prefix and tells force tiles apart by name.
-					odd.GetComponent<OTSprite> ().name = dir + "_" + count + Settings.CurrentLevel;
+					arrow.GetComponent<OTSprite> ().name = dir + "_" + count + Settings.CurrentLevel;
 					// The arrow child is rotated to match its direction; an unknown suffix keeps
 					// the prefab rotation.
 					switch (dir) {
 					case "up":
-						odd.rotation = 90;
+						arrow.rotation = 90;
 						break;
 					case "right":
-						odd.rotation = 0;
+						arrow.rotation = 0;
 						break;
 					case "down":
-						odd.rotation = -90;
+						arrow.rotation = -90;
 						break;
 					case "left":
-						odd.rotation = 180;
+						arrow.rotation = 180;
 						break;
 					}
 					newTile2.worldPosition = Grid.GridToWorld (play.Pos);

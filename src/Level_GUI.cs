@@ -261,8 +261,8 @@ public class Level_GUI : MonoBehaviour {
 	}
 
 	void CheckStateGame() {
-		// b counts creatures standing on exits; a win needs every creature on one.
-		int b = 0;
+		// wincount counts creatures standing on exits; a win needs every creature on one.
+		int wincount = 0;
 
 		#region PassedMines And Finish
 		// проверяем, все ли мины пройдены или пришли на финиш
@@ -292,7 +292,7 @@ public class Level_GUI : MonoBehaviour {
 			if (sprite.CompareTag ("escape")) {
 				foreach (OTAnimatingSprite cub in Cubes) {
 					if (IsPosSimilar(sprite.worldPosition, cub.worldPosition)) {
-						b++;
+						wincount++;
 					}
 					}
 			}
@@ -302,28 +302,28 @@ public class Level_GUI : MonoBehaviour {
 		#region Force
 		if (!GameOver) {
 			foreach (OTAnimatingSprite cub in Cubes) {
-				OTSprite oddTile = null;
+				OTSprite forceSprite = null;
 				// Only the first force tile under the creature is used.
 				foreach (OTSprite tile in All)
 					if (IsPosSimilar(tile.worldPosition, cub.worldPosition))
 						if (tile.CompareTag ("force"))
-						if (oddTile == null) {
-						oddTile = tile;
+						if (forceSprite == null) {
+						forceSprite = tile;
 					}
 				CubePos cubepos = cub.GetComponent<CubePos>();
 				Vector3 directionForce = Vector3.zero;
 				bool isTurn = false;
-				if(oddTile != null){
+				if(forceSprite != null){
 					// NameForce keeps a creature from being turned again by the same tile while it
 					// stays on it. Leaving a force tile clears it.
-					if(cubepos.NameForce != oddTile.name)
+					if(cubepos.NameForce != forceSprite.name)
 					{
-						cubepos.NameForce = oddTile.name;
+						cubepos.NameForce = forceSprite.name;
 						directionForce = Vector3.zero;
 						isTurn = false;
-						for(int i = 0; i < oddTile.otTransform.childCount; i ++)
+						for(int i = 0; i < forceSprite.otTransform.childCount; i ++)
 						{
-							Transform t = oddTile.otTransform.GetChild(i);
+							Transform t = forceSprite.otTransform.GetChild(i);
 							// The direction comes from the child name prefix written when the
 							// level was built; with several children, the last one wins.
 							if(t.name.StartsWith("up")) directionForce = Vector3.up;
@@ -341,7 +341,7 @@ public class Level_GUI : MonoBehaviour {
 						new OTSound("rotate");
 					cubepos.PlaySpiral();
 					CountPlay++;
-					HOTween.To(oddTile.otTransform, 
+					HOTween.To(forceSprite.otTransform, 
 						0.3f,
 					           new TweenParms()
 					           .Prop("localEulerAngles", new Vector3(0,0,360), false)
@@ -358,12 +358,12 @@ public class Level_GUI : MonoBehaviour {
 					           );
 					// The creature is shrunk to 70% and grows back to its stored size after the
 					// 0.3 s spin.
-					Vector2 inVector = cub.size + new Vector2(0,0);
+					Vector2 fullSize = cub.size + new Vector2(0,0);
 					cub.size = cub.size*0.7f;
 					HOTween.To(cub, 
 					           0.2f,
 					           new TweenParms()
-					           .Prop("size", inVector, false)
+					           .Prop("size", fullSize, false)
 					           .Ease(EaseType.Linear)
 					           .Delay(0.3f)
 					           .AutoKill(true)
@@ -386,11 +386,11 @@ public class Level_GUI : MonoBehaviour {
 
 		// A forced win counts every creature as on an exit and cancels a loss.
 		if (NeedWin_level) {
-			b = Cubes.Count;
+			wincount = Cubes.Count;
 			GameOver = false;
 			NeedWin_level = false;
 		}
-		if (b == Cubes.Count && !GameOver) {
+		if (wincount == Cubes.Count && !GameOver) {
 
 			// The medal status is given when the move count is at most the level minimum.
 			if(Moves <= MinMoves){

@@ -746,12 +746,12 @@ public class Level_GUIPack4 : MonoBehaviour
                     HOTween.To(cube.otTransform, 0.3f, new TweenParms().Prop("localEulerAngles", new Vector3(0, 0, 360.0f), false).Ease(EaseType.Linear).OnComplete(new TweenDelegate.TweenCallbackWParms(EndRotation), new object[]{cube,direction,((OTAnimatingSprite)cube).GetComponent<CubePos>().GridN}).AutoKill(true));
                     
                     //bounce через размер
-                    Vector2 temp = cube.size + Vector2.zero;
+                    Vector2 fullSize = cube.size + Vector2.zero;
                     // The cube is shrunk to 70% and grows back over 0.2 s once the 0.3 s turn is
                     // over, which gives a bounce.
                     cube.size = cube.size * 0.7f;
                     
-                    HOTween.To(cube, 0.2f, new TweenParms().Prop("size", temp, false).Ease(EaseType.Linear).Delay(0.3f).AutoKill(true));
+                    HOTween.To(cube, 0.2f, new TweenParms().Prop("size", fullSize, false).Ease(EaseType.Linear).Delay(0.3f).AutoKill(true));
                     
                 }
             }

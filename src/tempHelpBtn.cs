@@ -57,19 +57,17 @@ public class tempHelpBtn : MonoBehaviour {
 					Ray ray = LevelGui4.GameCamera.ScreenPointToRay (LevelGui4.GameCamera.WorldToScreenPoint(cube.transform.position));
 					float dist;
 					LevelGui4.PlaneGrid.Raycast (ray, out dist);
-					Vector3 pp = ray.GetPoint (dist);
-					Vector3 p1;
-					p1 = LevelGui4.Grid.WorldToGrid(pp);
-					level.AddObject(new ObjectDescriptionXml(number,Mathf.Round(p1.x - 0.5f),Mathf.Round(p1.y - 0.5f),"help","help"));
+					Vector3 intersection = ray.GetPoint (dist);
+					Vector3 cell = LevelGui4.Grid.WorldToGrid(intersection);
+					level.AddObject(new ObjectDescriptionXml(number,Mathf.Round(cell.x - 0.5f),Mathf.Round(cell.y - 0.5f),"help","help"));
 				} else
 				{
 					Ray ray = LevelGui4.GameCamera.ScreenPointToRay (LevelGui4.GameCamera.WorldToScreenPoint(cube.transform.position));
 					float dist;
 					LevelGui4.PlaneGrid2.Raycast (ray, out dist);
-					Vector3 pp = ray.GetPoint (dist);
-					Vector3 p1;
-					p1 = LevelGui4.Grid2.WorldToGrid(pp);
-					level.AddObject(new ObjectDescriptionXml(number,Mathf.Round(p1.y - 0.5f) + levelCreate4.SizeArea,Mathf.Round(p1.x - 0.5f),"help","help"));
+					Vector3 intersection = ray.GetPoint (dist);
+					Vector3 cell = LevelGui4.Grid2.WorldToGrid(intersection);
+					level.AddObject(new ObjectDescriptionXml(number,Mathf.Round(cell.y - 0.5f) + levelCreate4.SizeArea,Mathf.Round(cell.x - 0.5f),"help","help"));
 				}
 				number++;
 			}

@@ -30,21 +30,21 @@ public class testxml : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Writes the asset's level to the file pp as level nn: its size and pack, then its objects in
-	/// order until there are no more.
+	/// Writes the asset's level to the file pathXml as level numberLevel: its size and pack, then
+	/// its objects in order until there are no more.
 	/// </summary>
-	public void rewritelevel(string pp, TextAsset asd , int nn)
+	public void rewritelevel(string pathXml, TextAsset asset, int numberLevel)
 	{
 		XmlDocument doc = new XmlDocument();
 		doc.XmlResolver = null;
-		doc.LoadXml(asd.text);
+		doc.LoadXml(asset.text);
 		int pack = Convert.ToInt32(doc.DocumentElement.FirstChild.Attributes.GetNamedItem("pack").Value);
-		XXML1.CreateXml(pp);
-		XXML1.WriteLevel(pp, XXML1.LoadLevelAsset(asd), nn, pack);
+		XXML1.CreateXml(pathXml);
+		XXML1.WriteLevel(pathXml, XXML1.LoadLevelAsset(asset), numberLevel, pack);
 		int i = 0;
 		PlayObject play;
-		while ((play = XXML1.LoadPlayObjectAsset(asd, i)) != null) {
-			XXML1.WritePlayobject(pp, play, i);
+		while ((play = XXML1.LoadPlayObjectAsset(asset, i)) != null) {
+			XXML1.WritePlayobject(pathXml, play, i);
 			i++;
 		}
 	}
