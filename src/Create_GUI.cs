@@ -274,7 +274,7 @@ public class Create_GUI : MonoBehaviour {
 					string dir=objectLevel.Prototype.Substring(objectLevel.Prototype.LastIndexOf ('_') + 1);
 					newTile2 = OT.CreateSprite (name);
 					Transform arrow= newTile2.transform.GetChild (0);
-					arrow.GetComponent<OTSprite>().name=dir+"-"+i;
+					arrow.name=dir+"-"+i;
 					switch (dir){
 						case "up":arrow.GetComponent<OTObject>().rotation=90;break;
 						case "right":arrow.GetComponent<OTObject>().rotation=0;break;

@@ -100,7 +100,7 @@ public class Help : MonoBehaviour {
 						HOTween.To(cube.transform, 0.5f, new TweenParms().Prop("position", vector3).Ease(EaseType.Linear));
 						// This is an endless yoyo between full scale and 0.7x, so it never ends by
 						// itself. HideHelp has to restart and kill it.
-						HOTween.To(cube.transform, 0.6f, new TweenParms().Prop("localScale", cube.transform.transform.localScale * 0.7f).Ease(EaseType.EaseOutCubic).Loops(-1, LoopType.Yoyo));
+						HOTween.To(cube.transform, 0.6f, new TweenParms().Prop("localScale", cube.transform.localScale * 0.7f).Ease(EaseType.EaseOutCubic).Loops(-1, LoopType.Yoyo));
 					}
 				} else {
 					int i = 0;
@@ -113,7 +113,7 @@ public class Help : MonoBehaviour {
 
 						cube.alpha = _alpha;
 						HOTween.To(cube.transform, 0.5f, new TweenParms().Prop("position", vector3).Ease(EaseType.Linear));
-						HOTween.To(cube.transform, 0.6f, new TweenParms().Prop("localScale", cube.transform.transform.localScale * 0.7f).Ease(EaseType.EaseOutCubic).Loops(-1, LoopType.Yoyo));
+						HOTween.To(cube.transform, 0.6f, new TweenParms().Prop("localScale", cube.transform.localScale * 0.7f).Ease(EaseType.EaseOutCubic).Loops(-1, LoopType.Yoyo));
 					}
 				}
 

@@ -170,11 +170,11 @@ public class Level_Create : MonoBehaviour
 					string name = play.Prototype.Remove (play.Prototype.LastIndexOf ('_'));
 					string dir = play.Prototype.Substring (play.Prototype.LastIndexOf ('_') + 1);
 					newTile2 = OT.CreateSprite (name);
-					OTSprite arrow = (newTile2.transform.GetChild (0)).GetComponent<OTSprite> ();
+					OTSprite arrow = newTile2.transform.GetChild (0).GetComponent<OTSprite> ();
 					// The child name starts with the direction and is made unique by the object
 					// index and level, because the gameplay reads the direction back from this
 					// prefix and tells force tiles apart by name.
-					arrow.GetComponent<OTSprite> ().name = dir + "_" + count + Settings.CurrentLevel;
+					arrow.name = dir + "_" + count + Settings.CurrentLevel;
 					// The arrow child is rotated to match its direction; an unknown suffix keeps
 					// the prefab rotation.
 					switch (dir) {

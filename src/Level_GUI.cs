@@ -218,10 +218,6 @@ public class Level_GUI : MonoBehaviour {
 		// stays in place and looks toward the edge.
 		if (pos.x >= 0 && pos.y >= 0 && pos.x <= SizeArea && pos.y <= SizeArea) {
 			pos = Grid.GridToWorld (pos);
-			StructMove structMove = new StructMove ();
-			structMove.Sprite = sprite as OTAnimatingSprite;
-			structMove.Pos = pos;
-			structMove.CubeDirection = cubeDirection;
 			var curSprite = sprite as OTAnimatingSprite;
 			curSprite.GetComponent<CubePos>().LastDirection = cubeDirection;
 			curSprite.PlayLoop ("move");
@@ -231,9 +227,8 @@ public class Level_GUI : MonoBehaviour {
 			// checked once the count returns to zero.
 			CountPlay ++;
 		}else{
-			OTAnimatingSprite creature = sprite as OTAnimatingSprite;
-			creature.GetComponent<CubePos>().PlaySeeSide(cubeDirection);
-			if(creature.GetComponent<CubePos>().Connected)
+			sprite.GetComponent<CubePos>().PlaySeeSide(cubeDirection);
+			if(sprite.GetComponent<CubePos>().Connected)
 				_needStopConnectedCubes = true;
 		}
 	}
@@ -358,7 +353,7 @@ public class Level_GUI : MonoBehaviour {
 					           );
 					// The creature is shrunk to 70% and grows back to its stored size after the
 					// 0.3 s spin.
-					Vector2 fullSize = cub.size + new Vector2(0,0);
+					Vector2 fullSize = cub.size;
 					cub.size = cub.size*0.7f;
 					HOTween.To(cub, 
 					           0.2f,

@@ -293,7 +293,7 @@ public class Level_GUIPack4 : MonoBehaviour
                                     Grid2.GridToWorld(new Vector3(1, 0, 0)),
                                     Grid2.GridToWorld(new Vector3(0, 1, 0)));
 
-        Help h = FindObjectOfType<Help>() as Help;
+        Help h = FindObjectOfType<Help>();
         if (h != null) {
             h.Gui4 = this;
         }
@@ -468,9 +468,8 @@ public class Level_GUIPack4 : MonoBehaviour
             // meets the wall and is handled below.
             if ((Cell.x < 0) || (Cell.y < 0) || (Cell.y > SizeArea)) {
                 //проигрываем анимацию в направлении куба - просмотр невозможен тк нет следующего шага
-                OTAnimatingSprite spriteTemp = (OTAnimatingSprite)sprite;
-                spriteTemp.GetComponent<CubePos>().PlaySeeSide(cubeDirection);
-                if (spriteTemp.GetComponent<CubePos>().Connected) {
+                sprite.GetComponent<CubePos>().PlaySeeSide(cubeDirection);
+                if (sprite.GetComponent<CubePos>().Connected) {
                     _needStopConnectedCubes = true;
                 }
                 return;
@@ -480,29 +479,23 @@ public class Level_GUIPack4 : MonoBehaviour
             // x and y set to 0.5; for example cell (SizeArea+1, 3) becomes (3, 0.5) on grid 2.
             if (Cell.x > SizeArea) {
                 //тк следующая клетка уже на второй сетке пересчитываем клетку для нее
-                ((OTAnimatingSprite)sprite).GetComponent<CubePos>().Destination = new Vector3(Cell.y, 0.5f, Cell.z);
-                ((OTAnimatingSprite)sprite).GetComponent<CubePos>().DestGrid = 2;
+                sprite.GetComponent<CubePos>().Destination = new Vector3(Cell.y, 0.5f, Cell.z);
+                sprite.GetComponent<CubePos>().DestGrid = 2;
                 Cell = Grid2.GridToWorld(new Vector3(Cell.y, 0.5f, Cell.z));
             }
             else {
-                ((OTAnimatingSprite)sprite).GetComponent<CubePos>().DestGrid = 1; 
-                ((OTAnimatingSprite)sprite).GetComponent<CubePos>().Destination = Cell + Vector3.zero;
+                sprite.GetComponent<CubePos>().DestGrid = 1; 
+                sprite.GetComponent<CubePos>().Destination = Cell;
                 Cell = Grid.GridToWorld(Cell);
             }
             
-            StructMove Temp = new StructMove();
-            
-            Temp.Sprite = (OTAnimatingSprite)sprite;
-            Temp.Pos = Cell;
-            Temp.CubeDirection = cubeDirection;
-
             //хранение направлений
-            ((OTAnimatingSprite)sprite).GetComponent<CubePos>().LastDirection = cubeDirection;
-            ((OTAnimatingSprite)sprite).GetComponent<CubePos>().CurrentPos = cellCurrent;
+            sprite.GetComponent<CubePos>().LastDirection = cubeDirection;
+            sprite.GetComponent<CubePos>().CurrentPos = cellCurrent;
             
             ((OTAnimatingSprite)sprite).PlayLoop("move");
             
-            ((OTAnimatingSprite)sprite).SendMessage("moveto", (Vector2)Cell);
+            sprite.SendMessage("moveto", (Vector2)Cell);
             CountPlay += 1;
             
         }
@@ -527,9 +520,8 @@ public class Level_GUIPack4 : MonoBehaviour
             // On grid 2, y below 0 is not blocked: it is the seam back down to the floor.
             if ((Cell.x < 0) || (Cell.x > SizeArea) || (Cell.y > SizeArea)) {
                 //проигрываем анимацию в направлении куба - просмотр невозможен тк нет следующего шага
-                OTAnimatingSprite spriteTemp = (OTAnimatingSprite)sprite;
-                spriteTemp.GetComponent<CubePos>().PlaySeeSide(cubeDirection);
-                if (spriteTemp.GetComponent<CubePos>().Connected) {
+                sprite.GetComponent<CubePos>().PlaySeeSide(cubeDirection);
+                if (sprite.GetComponent<CubePos>().Connected) {
                     _needStopConnectedCubes = true;
                 }
                 return;
@@ -539,29 +531,23 @@ public class Level_GUIPack4 : MonoBehaviour
             // the new y.
             if (Cell.y < 0) {
                 //тк следующая клетка уже на первой сетке пересчитываем клетку для нее
-                ((OTAnimatingSprite)sprite).GetComponent<CubePos>().Destination = new Vector3(SizeArea - 0.5f, Cell.x, Cell.z);
-                ((OTAnimatingSprite)sprite).GetComponent<CubePos>().DestGrid = 1;
+                sprite.GetComponent<CubePos>().Destination = new Vector3(SizeArea - 0.5f, Cell.x, Cell.z);
+                sprite.GetComponent<CubePos>().DestGrid = 1;
                 Cell = Grid.GridToWorld(new Vector3(SizeArea - 0.5f, Cell.x, Cell.z));
             }
             else {
-                ((OTAnimatingSprite)sprite).GetComponent<CubePos>().DestGrid = 2;
-                ((OTAnimatingSprite)sprite).GetComponent<CubePos>().Destination = Cell + Vector3.zero;
+                sprite.GetComponent<CubePos>().DestGrid = 2;
+                sprite.GetComponent<CubePos>().Destination = Cell;
                 Cell = Grid2.GridToWorld(Cell);
             }
             
-            StructMove Temp = new StructMove();
-            
-            Temp.Sprite = (OTAnimatingSprite)sprite;
-            Temp.Pos = Cell;
-            Temp.CubeDirection = cubeDirection;
-
             //хранение направлений
-            ((OTAnimatingSprite)sprite).GetComponent<CubePos>().LastDirection = cubeDirection;
-            ((OTAnimatingSprite)sprite).GetComponent<CubePos>().CurrentPos = cellCurrent;
+            sprite.GetComponent<CubePos>().LastDirection = cubeDirection;
+            sprite.GetComponent<CubePos>().CurrentPos = cellCurrent;
             
             ((OTAnimatingSprite)sprite).PlayLoop("move");
             
-            ((OTAnimatingSprite)sprite).SendMessage("moveto", (Vector2)Cell);
+            sprite.SendMessage("moveto", (Vector2)Cell);
             CountPlay += 1;
         }
     }
@@ -743,10 +729,10 @@ public class Level_GUIPack4 : MonoBehaviour
                     // moved the cube on.
                     CountPlay += 1;
                     HOTween.To(forceSprite.otTransform, 0.3f, new TweenParms().Prop("localEulerAngles", new Vector3(0, 0, 360.0f), false).Ease(EaseType.Linear).AutoKill(true));
-                    HOTween.To(cube.otTransform, 0.3f, new TweenParms().Prop("localEulerAngles", new Vector3(0, 0, 360.0f), false).Ease(EaseType.Linear).OnComplete(new TweenDelegate.TweenCallbackWParms(EndRotation), new object[]{cube,direction,((OTAnimatingSprite)cube).GetComponent<CubePos>().GridN}).AutoKill(true));
+                    HOTween.To(cube.otTransform, 0.3f, new TweenParms().Prop("localEulerAngles", new Vector3(0, 0, 360.0f), false).Ease(EaseType.Linear).OnComplete(EndRotation, cube, direction, cube.GetComponent<CubePos>().GridN).AutoKill(true));
                     
                     //bounce через размер
-                    Vector2 fullSize = cube.size + Vector2.zero;
+                    Vector2 fullSize = cube.size;
                     // The cube is shrunk to 70% and grows back over 0.2 s once the 0.3 s turn is
                     // over, which gives a bounce.
                     cube.size = cube.size * 0.7f;

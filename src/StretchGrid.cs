@@ -20,10 +20,9 @@ public class StretchGrid : MonoBehaviour {
         // cells by their centres.
         Vector3 position = new Vector3(towidth/2+space, t.localPosition.y, t.localPosition.z);
 		t.localPosition = position;
-		var cc=t.childCount;
-		for(int j=0;j<cc;j++){
+		for(int j=0;j<t.childCount;j++){
 			var child=t.GetChild(j);
-            child.transform.localScale = new Vector3((towidth - 5) / (float)sizetex, (towidth - 5) / (float)sizetex, 1);
+            child.localScale = new Vector3((towidth - 5) / (float)sizetex, (towidth - 5) / (float)sizetex, 1);
 		}
 	}
 	

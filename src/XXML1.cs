@@ -10,8 +10,6 @@ using System.Text;
 /// instead of the given TextAsset.
 /// </summary>
 public class XXML1 {
-    static Dictionary<string,int> cv ;
-    static Dictionary<string,int> cw ;
 	//создание xml файла
 	public static bool Xlevel = false;
 	/// <summary>
@@ -163,8 +161,7 @@ public class XXML1 {
 			return LoadPlayObject (path, number);
         XmlDocument doc = new XmlDocument();
         doc.XmlResolver = null;
-        StringReader SRead= new StringReader (asset.text);
-        doc.Load(SRead);
+        doc.Load(new StringReader (asset.text));
         PlayObject playObject = new PlayObject();
         XmlNodeList proto = doc.GetElementsByTagName("Obj" + number);
         if (proto.Count > 0)
