@@ -11,9 +11,9 @@ public class Shownumber : MonoBehaviour {
     public GameObject Medal;
 
     /// <summary>
-    /// state follows StatusLevel: 0 shows the lock, 1 white with the number, 2 green, and 3 gold
-    /// with the medal. White is only ever switched on here, and any other value leaves just White
-    /// visible.
+    /// state follows StatusLevel: Lock shows the lock, Open white with the number, Pass green, and
+    /// Well gold with the medal. White is only ever switched on here, and any other value leaves
+    /// just White visible.
     /// </summary>
     public void ShowNum(int state) {
 
@@ -26,19 +26,19 @@ public class Shownumber : MonoBehaviour {
 
         status = state;
         switch (state) {
-            case 0:
+            case (int)Settings.StatusLevel.Lock:
                 NGUITools.SetActive(White, true);
                 NGUITools.SetActive(Lock, true);
                 break;
-            case 1:
+            case (int)Settings.StatusLevel.Open:
                 NGUITools.SetActive(White, true);
                 NGUITools.SetActive(Number.gameObject, true);
                 break;
-            case 2:
+            case (int)Settings.StatusLevel.Pass:
                 NGUITools.SetActive(Green, true);
                 NGUITools.SetActive(Number.gameObject, true);
                 break;
-            case 3:
+            case (int)Settings.StatusLevel.Well:
                 NGUITools.SetActive(Gold, true);
                 NGUITools.SetActive(Number.gameObject, true);
                 NGUITools.SetActive(Medal, true);
@@ -47,11 +47,11 @@ public class Shownumber : MonoBehaviour {
     }
 
     /// <summary>
-    /// Locked buttons (status 0) ignore clicks. The level number is parsed from the label text, and
-    /// level 1 goes to the Tutorial scene.
+    /// Locked buttons ignore clicks. The level number is parsed from the label text, and level 1
+    /// goes to the Tutorial scene.
     /// </summary>
     void OnClick() {
-        if (status > 0) {
+        if (status > (int)Settings.StatusLevel.Lock) {
             try {
                 Settings.CurrentLevel = Convert.ToInt32(Number.text);
                 if (Settings.CurrentLevel == 1) {
