@@ -7,12 +7,6 @@ using Holoville.HOTween;
 /// </summary>
 public class Level_GUI : MonoBehaviour {
 	
-	struct StructMove {
-		public Vector3 Pos;
-		public OTAnimatingSprite Sprite;
-		public Vector3 CubeDirection;
-	}
-	
 	#region Fields
 	
 	Vector3 direction = Vector3.zero;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Holoville.HOTween;
 using PlayHaven;
-using Holoville.HOTween.Core;
 
 /// <summary>
 /// Drives one level of pack 4: reads swipes and arrow keys, moves every cube at once across the
@@ -14,13 +13,6 @@ using Holoville.HOTween.Core;
 /// </summary>
 public class Level_GUIPack4 : MonoBehaviour
 {
-    struct StructMove
-    {
-        public Vector3 Pos;
-        public OTAnimatingSprite Sprite;
-        public Vector3 CubeDirection;
-    }
-
     Vector3 direction;
     Vector3 lastDirection;
 
